@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace Chronometer
+{
+    /// <summary>
+    /// Non-generic base so the XAML partial class can derive from a closed page type.
+    /// </summary>
+    public class NotesPageXaml : BaseContentPage<NotesViewModel>
+    {
+        public NotesPageXaml()
+        {
+        }
+    }
+}

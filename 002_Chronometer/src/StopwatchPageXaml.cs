@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace Chronometer
+{
+    /// <summary>
+    /// Stopwatch page bound to StopwatchViewModel through the generic base page.
+    /// </summary>
+    public class StopwatchPageXaml : BaseContentPage<StopwatchViewModel>
+    {
+        public StopwatchPageXaml()
+        {
+        }
+    }
+}
