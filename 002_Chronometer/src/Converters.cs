@@ -88,4 +88,34 @@ namespace Chronometer
             throw new NotImplementedException();
         }
     }
+
+    [Preserve(AllMembers = true)]
+    public class TickstoSecondsComponentConverter : global::Xamarin.Forms.IValueConverter
+    {
+        /// <summary>
+        /// Gets a value representing the seconds.
+        /// </summary>
+        /// <param name="value">Timeout in ticks.</param>
+        /// <param name="targetType"></param>
+        /// <param name="parameter"></param>
+        /// <param name="culture"></param>
+        /// <returns>The seconds as two digits, or "--".</returns>
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            if (!(value is Int64)) { return "--"; }
+
+            long seconds = Utils.TicksToTotalSeconds((long)value);
+
+            string secondsStr = seconds.ToString();
+
+            if (seconds < 10) { secondsStr = "0" + secondsStr; }
+
+            return secondsStr;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
 }
