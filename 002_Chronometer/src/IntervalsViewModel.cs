@@ -189,10 +189,9 @@ namespace Chronometer
                             Text = roundsNumber.ToString("D2");
                             end = DateTime.Now.AddTicks(workingTime).AddMilliseconds(1).Ticks;
 
-                            // Only true for the very first work phase, because cycles was
-                            // decremented from totalCycles+1, which happens only when a caller has
-                            // set cycles above totalCycles.
-                            if (cycles == totalCycles)
+                            // Only true for the very first work phase: the workout starts with
+                            // cycles at totalCycles, and it was decremented just above.
+                            if (cycles == totalCycles - 1)
                             {
                                 Speak("Go!", true);
                             }
@@ -520,6 +519,9 @@ namespace Chronometer
                         workingTime = cachedWorking;
                         restingTime = cachedResting;
                         roundsNumber = cachedRounds;
+                        // A direction read back from the settings file is neither Up nor Down,
+                        // so it is restored from its bool value.
+                        roundsUpOrDown = cachedUpOrDown ? UpOrDown.Up : UpOrDown.Down;
                         intervalsOption = cachedOption;
 
                         await TouchAsync();
