@@ -55,14 +55,13 @@ namespace Chronometer
         }
 
         /// <summary>
-        /// Settings load and the launch count are fired as commands, so the font sizing and the
-        /// 3-second timer below do not wait for them.
+        /// The launch count, which loads the settings first, is fired as a command, so the font
+        /// sizing and the 3-second timer below do not wait for it. A second load beside it could
+        /// finish last and put back the settings read before the count.
         /// </summary>
         protected override void OnAppearing()
         {
             base.OnAppearing();
-
-            ViewModel.LoadCommand.Execute(null);
 
             // Register app launch.
             ViewModel.RegisterLaunchCommand.Execute(null);
