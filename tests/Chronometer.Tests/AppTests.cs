@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Threading;
+using System.Threading.Tasks;
 using Chronometer;
 using Host;
 using Xunit;
@@ -60,21 +60,21 @@ namespace Chronometer.Tests
         }
 
         [Fact]
-        public void MissingNotesFileLoadsAsNoNotes()
+        public async Task MissingNotesFileLoadsAsNoNotes()
         {
             File.Delete(app.PathOf("chronofitness_notes.json"));
 
-            DataManager.Instance.GetNotesAsync().Wait();
+            await DataManager.Instance.GetNotesAsync();
 
             Assert.Empty(DataManager.Instance.Notes);
         }
 
         [Fact]
-        public void MissingSettingsFileGivesTheDefaults()
+        public async Task MissingSettingsFileGivesTheDefaults()
         {
             File.Delete(app.PathOf("chronofitness_settings.json"));
 
-            DataManager.Instance.GetSettingsAsync().Wait();
+            await DataManager.Instance.GetSettingsAsync();
 
             var settings = DataManager.Instance.Settings;
             Assert.True(settings.Countdown.Enabled);
@@ -87,11 +87,11 @@ namespace Chronometer.Tests
         }
 
         [Fact]
-        public void OldSettingsFileGetsTheClockAndRoundsCounterFilledIn()
+        public async Task OldSettingsFileGetsTheClockAndRoundsCounterFilledIn()
         {
             app.Write("chronofitness_settings.json", "{\"countdown\":{\"enabled\":false,\"seconds\":5},\"executions\":3}");
 
-            DataManager.Instance.GetSettingsAsync().Wait();
+            await DataManager.Instance.GetSettingsAsync();
 
             var settings = DataManager.Instance.Settings;
             Assert.False(settings.Countdown.Enabled);
@@ -102,25 +102,25 @@ namespace Chronometer.Tests
         }
 
         [Fact]
-        public void SavedSettingsAreReadBack()
+        public async Task SavedSettingsAreReadBack()
         {
-            DataManager.Instance.GetSettingsAsync().Wait();
+            await DataManager.Instance.GetSettingsAsync();
             DataManager.Instance.Settings.Intervals.WorkingTime = 200000000;
             DataManager.Instance.Settings.RoundsCounter.DontShowHelpAgain = true;
 
-            DataManager.Instance.SaveSettingsAsync().Wait();
+            await DataManager.Instance.SaveSettingsAsync();
             DataManager.Instance.Settings = null;
-            DataManager.Instance.GetSettingsAsync().Wait();
+            await DataManager.Instance.GetSettingsAsync();
 
             Assert.Equal(200000000, DataManager.Instance.Settings.Intervals.WorkingTime);
             Assert.True(DataManager.Instance.Settings.RoundsCounter.DontShowHelpAgain);
         }
 
         [Fact]
-        public void VocalInstructionsSpeakTheCuesOfTheRemainingTime()
+        public async Task VocalInstructionsSpeakTheCuesOfTheRemainingTime()
         {
             app.Write("chronofitness_settings.json", HostProcess.Settings());
-            DataManager.Instance.GetSettingsAsync().Wait();
+            await DataManager.Instance.GetSettingsAsync();
             var viewModel = new BaseViewModel();
 
             string Cues(int minutes, int seconds, int hours = 0)
