@@ -22,8 +22,6 @@ namespace Host
         {
             Ui = new UiThread();
             Device.PlatformServices = new PlatformServices(runtimePlatform, Ui);
-            Device.SetIdiom(TargetIdiom.Phone);
-            Device.Info = new ScreenInfo();
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResourcesProvider());
             DependencyService.RegisterSingleton<IDeserializer>(new Deserializer());
             DependencyService.RegisterSingleton<IFiles>(new Files());
@@ -108,18 +106,6 @@ namespace Host
         protected override void DisableTimer()
         {
         }
-    }
-
-    /// <summary>
-    /// A 360 x 640 portrait screen.
-    /// </summary>
-    class ScreenInfo : DeviceInfo
-    {
-        public override Size PixelScreenSize => new Size(360, 640);
-
-        public override Size ScaledScreenSize => new Size(360, 640);
-
-        public override double ScalingFactor => 1;
     }
 
     class SystemResourcesProvider : ISystemResourcesProvider
