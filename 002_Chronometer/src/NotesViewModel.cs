@@ -6,7 +6,17 @@ namespace Chronometer
 {
     public class NotesViewModel : BaseViewModel
     {
-        public List<Note> Notes;
+        private List<Note> _notes;
+
+        public List<Note> Notes
+        {
+            get { return _notes; }
+            set
+            {
+                _notes = value;
+                NotifyPropertyChanged("Notes");
+            }
+        }
 
         private Command loadCommand;
 

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 using Chronometer;
 using Host;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Chronometer.Tests
@@ -53,7 +55,8 @@ namespace Chronometer.Tests
             Platform.Ui.Send(_ => { page = new NotesPage(); page.SendAppearing(); }, null);
             Platform.Ui.WaitIdle();
 
-            var note = Assert.Single(page.ViewModel.Notes);
+            // The page's list shows what the view model loaded.
+            var note = Assert.Single((List<Note>)((ListView)page.Content).ItemsSource);
             Assert.Equal("Fran", note.Title);
             Assert.Equal("21-15-9", note.Details);
             Assert.Equal(new DateTime(2026, 1, 2), note.CreatedAt);
