@@ -275,7 +275,7 @@ namespace Chronometer
 
             Time = tempWorkingTime;
 
-            string tempTimeString = Utils.TicksToMinutes(tempWorkingTime).ToString("D2") + ":" + Utils.TicksToTotalSeconds(tempWorkingTime).ToString("D2");
+            string tempTimeString = Utils.TicksToTotalMinutes(tempWorkingTime).ToString("D2") + ":" + Utils.TicksToTotalSeconds(tempWorkingTime).ToString("D2");
             var optionsPopupPage = new OptionsPopupPage("Working time (" + tempTimeString + ")", "Set",
                                                         null, new string[] { add10minOption, add1minOption, add10secOption, add1secOption });
             string pickedOption = await optionsPopupPage.DisplayPopup();
@@ -340,7 +340,7 @@ namespace Chronometer
 
             Time = tempRestingTime;
 
-            string tempTimeString = Utils.TicksToMinutes(tempRestingTime).ToString("D2") + ":" + Utils.TicksToTotalSeconds(tempRestingTime).ToString("D2");
+            string tempTimeString = Utils.TicksToTotalMinutes(tempRestingTime).ToString("D2") + ":" + Utils.TicksToTotalSeconds(tempRestingTime).ToString("D2");
             var optionsPopupPage = new OptionsPopupPage("Resting time (" + tempTimeString + ")", "Set",
                                                         null, new string[] { add10minOption, add1minOption, add10secOption, add1secOption });
             string pickedOption = await optionsPopupPage.DisplayPopup();
@@ -464,8 +464,8 @@ namespace Chronometer
                             if (cachedOption == customintervalsOption)
                             {
                                 cachedOptionText = "Last: custom (" +
-                                                   Utils.TicksToMinutes(cachedWorking).ToString("D2") + ":" + Utils.TicksToTotalSeconds(cachedWorking).ToString("D2") + "-" +
-                                                   Utils.TicksToMinutes(cachedResting).ToString("D2") + ":" + Utils.TicksToTotalSeconds(cachedResting).ToString("D2") +
+                                                   Utils.TicksToTotalMinutes(cachedWorking).ToString("D2") + ":" + Utils.TicksToTotalSeconds(cachedWorking).ToString("D2") + "-" +
+                                                   Utils.TicksToTotalMinutes(cachedResting).ToString("D2") + ":" + Utils.TicksToTotalSeconds(cachedResting).ToString("D2") +
                                                    " " + cachedRounds.ToString("D") + ")";
                             }
                             else if (cachedOption == emomOption)
@@ -572,8 +572,8 @@ namespace Chronometer
                     if (intervalsOption == customintervalsOption)
                     {
                         intervalsOption +=  " (" + 
-                                            Utils.TicksToMinutes(workingTime).ToString("D2") + ":" + Utils.TicksToTotalSeconds(workingTime).ToString("D2") + "-" + 
-                                            Utils.TicksToMinutes(restingTime).ToString("D2") + ":" + Utils.TicksToTotalSeconds(restingTime).ToString("D2") + " " +
+                                            Utils.TicksToTotalMinutes(workingTime).ToString("D2") + ":" + Utils.TicksToTotalSeconds(workingTime).ToString("D2") + "-" + 
+                                            Utils.TicksToTotalMinutes(restingTime).ToString("D2") + ":" + Utils.TicksToTotalSeconds(restingTime).ToString("D2") + " " +
                                             roundsNumber.ToString("D") + ")";
                     }
                     else if (intervalsOption == emomOption)

@@ -229,7 +229,7 @@ namespace Chronometer
             {
                 // When a cap is set, the current cap value is shown in the button label, and the
                 // label is matched against the result below.
-                var tempTimeToText = Utils.TicksToMinutes(TimeCap).ToString("D2") + ":" + Utils.TicksToTotalSeconds(TimeCap).ToString("D2");
+                var tempTimeToText = Utils.TicksToTotalMinutes(TimeCap).ToString("D2") + ":" + Utils.TicksToTotalSeconds(TimeCap).ToString("D2");
 
                 capOption = $"Modify CAP: {tempTimeToText}";
 
@@ -265,7 +265,7 @@ namespace Chronometer
             // Shows the cap being built on the main display while the picker is open.
             Time = tempTimeCap;
 
-            string tempTimeToText = Utils.TicksToMinutes(tempTimeCap).ToString("D2") + ":" + Utils.TicksToTotalSeconds(tempTimeCap).ToString("D2");
+            string tempTimeToText = Utils.TicksToTotalMinutes(tempTimeCap).ToString("D2") + ":" + Utils.TicksToTotalSeconds(tempTimeCap).ToString("D2");
 
             OptionsPopupPage popup = new OptionsPopupPage($"{ACTION.TimeCap} ({tempTimeToText})", "Set", null, "+10 min", "+1 min", "+10 sec", "+1 sec");
 

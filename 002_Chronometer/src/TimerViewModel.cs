@@ -108,7 +108,7 @@ namespace Chronometer
             // offer as "Start last".
             var cachedticks = DataManager.Instance.Settings.Timer.Ticks;
 
-            var tempTimeToText = Utils.TicksToMinutes(Time).ToString("D2") + ":" + Utils.TicksToTotalSeconds(Time).ToString("D2");
+            var tempTimeToText = Utils.TicksToTotalMinutes(Time).ToString("D2") + ":" + Utils.TicksToTotalSeconds(Time).ToString("D2");
             var longTimeToShow = Utils.TicksToHours(cachedticks).ToString("D2") + ":" + Utils.TicksToMinutes(cachedticks).ToString("D2") + ":" + Utils.TicksToTotalSeconds(cachedticks).ToString("D2");
 
             string startLastOption = "Start last";
@@ -267,7 +267,7 @@ namespace Chronometer
             // countdown always runs to the same length.
             long currentTimeInTicks = DataManager.Instance.Settings.Timer.Ticks;
 
-            string time = $"{Utils.TicksToMinutes(currentTimeInTicks):D2}'{Utils.TicksToTotalSeconds(currentTimeInTicks):D2}\"";
+            string time = $"{Utils.TicksToTotalMinutes(currentTimeInTicks):D2}'{Utils.TicksToTotalSeconds(currentTimeInTicks):D2}\"";
             
             ResetOptions();
 
