@@ -373,9 +373,9 @@ namespace Chronometer
 
         /// <summary>
         /// Cues for a remaining time held as a DateTime: every 5 minutes, 1 minute, 30/20/10
-        /// seconds, then 5 to 1 and "Finish!". Only minutes and seconds are read, so at 1h05m00s it
-        /// says "5 minutes". The number countdown passes false so music is not restored between the
-        /// digits.
+        /// seconds, then 5 to 1 and "Finish!". The minute cues read only minutes and seconds, so at
+        /// 1h05m00s it says "5 minutes"; the cues of the last minute wait for the last hour. The
+        /// number countdown passes false so music is not restored between the digits.
         /// </summary>
         public void IssueVocalInstruction(DateTime date)
         {
@@ -389,17 +389,17 @@ namespace Chronometer
                 Speak("1 minute");
             }
 
-            if ((date.Minute == 0) && (date.Second <= 30) && ((date.Second % 10 == 0) && (date.Second > 0)))
+            if ((date.Hour == 0) && (date.Minute == 0) && (date.Second <= 30) && ((date.Second % 10 == 0) && (date.Second > 0)))
             {
                 Speak(date.Second.ToString() + " seconds");
             }
 
-            if ((date.Minute == 0) && (date.Second <= 5) && (date.Second > 0))
+            if ((date.Hour == 0) && (date.Minute == 0) && (date.Second <= 5) && (date.Second > 0))
             {
                 Speak(date.Second.ToString(), false);
             }
 
-            if ((date.Minute == 0) && (date.Second == 0))
+            if ((date.Hour == 0) && (date.Minute == 0) && (date.Second == 0))
             {
                 Speak("Finish!");
             }
