@@ -107,12 +107,11 @@ namespace Chronometer
         {
             Padding = global::Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SafeAreaInsets(On<iOS>());
 
-            // In iOS landscape the left safe-area inset is taken off the resolution; each new
-            // SafeAreaInsets change subtracts it again from the current value.
+            // In iOS landscape the left safe-area inset is taken off the page's width.
             if (ViewModel.Landscape && Device.RuntimePlatform == Device.iOS)
             {
                 // Update resolution.
-                App.Current.Resolution = App.Current.Resolution - Padding.Left;
+                App.Current.Resolution = this.width - Padding.Left;
             }
         }
     }
