@@ -109,6 +109,13 @@ namespace Chronometer
 
                 btn.Clicked += Option_Clicked;
 
+                // A spanning button starts its own row.
+                if (button.columnSpan && column != 0)
+                {
+                    column = 0;
+                    row++;
+                }
+
                 grdButtons.Children.Add(btn, column, row);
 
                 if (button.columnSpan)
