@@ -274,17 +274,17 @@ namespace Chronometer
                 // changelog entry is listed.
                 Int32.TryParse(VersionTracking.PreviousBuild, out previousBuild);
 
-                var changean = new StringBuilder();
+                var changesText = new StringBuilder();
 
                 foreach (var change in changes)
                 {
                     if (change.Build > previousBuild)
                     {
 
-                        changean.AppendLine(String.Format("version {0}", change.Version));
-                        foreach (var changement in change.Changes)
+                        changesText.AppendLine(String.Format("version {0}", change.Version));
+                        foreach (var changeLine in change.Changes)
                         {
-                            changean.AppendLine(changement);
+                            changesText.AppendLine(changeLine);
                         }
                     }
                 }
@@ -292,7 +292,7 @@ namespace Chronometer
                 if (!alreadyShown)
                 {
                     alreadyShown = true;
-                    await Page.DisplayAlert("Echo Timer updated!", changean.ToString(), "Ok");
+                    await Page.DisplayAlert("Echo Timer updated!", changesText.ToString(), "Ok");
                 }
             }
             else

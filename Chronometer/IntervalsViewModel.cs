@@ -65,8 +65,8 @@ namespace Chronometer
         // Start Up the count up
         async Task StartUpAsync()
         {
-            // Cache objTimerCancellation into new obj just in case other StartTimer
-            // has already run and changed the value of objTimerCancellation to new objTimerCancellation
+            // Cache cancellation into cts just in case another StartTimer
+            // has already run and swapped cancellation for a new source
             var cts = cancellation;
 
             // Captures the current token source, so a timer begun before a stop sees its own
@@ -138,8 +138,8 @@ namespace Chronometer
         // Start the countdown
         async Task StartAsync()
         {
-            // Cache objTimerCancellation into new obj just in case other StartTimer
-            // has already run and changed the value of objTimerCancellation to new objTimerCancellation
+            // Cache cancellation into cts just in case another StartTimer
+            // has already run and swapped cancellation for a new source
             var cts = cancellation;
 
             Device.StartTimer(TimeSpan.FromSeconds(1), () =>

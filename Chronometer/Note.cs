@@ -7,7 +7,7 @@ namespace Chronometer
     {
         private string _title;
         private string _details;
-        private DateTime _createAt;
+        private DateTime _createdAt;
 
         /// <summary>
         /// JSON keys are fixed lowercase names, independent of the C# property names.
@@ -27,14 +27,13 @@ namespace Chronometer
         }
 
         /// <summary>
-        /// Stored under "created_at"; the backing field name differs but the key is what persisted
-        /// data depends on.
+        /// Stored under "created_at"; the key is what persisted data depends on.
         /// </summary>
         [JsonProperty(PropertyName = "created_at")]
         public DateTime CreatedAt
         {
-            get { return _createAt; }
-            set { _createAt = value; NotifyPropertyChanged("CreatedAt"); }
+            get { return _createdAt; }
+            set { _createdAt = value; NotifyPropertyChanged("CreatedAt"); }
         }
             
     }
