@@ -268,7 +268,6 @@ namespace Chronometer
             {
                 var changes = JsonConvert.DeserializeObject<List<ChangeLog>>(Utils.GetContentJsonFile("Chronometer.changelog.json"));
 
-                var previousVersion = VersionTracking.PreviousVersion;
                 var previousBuild = 0;
                 // If the previous build is missing or not numeric, this stays 0 and every
                 // changelog entry is listed.
@@ -320,8 +319,7 @@ namespace Chronometer
                 builder.AppendLine(App.ECHOTIMER_SHAREWORKOUT_TITLE);
                 builder.AppendLine(description);
 
-                var option = "Dismiss";
-                if (await Page.DisplayAlert(App.ECHOTIMER_SHAREWORKOUT_QUESTION, builder.ToString(), (String)ACTION.ShareWorkout, option))
+                if (await Page.DisplayAlert(App.ECHOTIMER_SHAREWORKOUT_QUESTION, builder.ToString(), (String)ACTION.ShareWorkout, "Dismiss"))
                 {
                     builder.AppendLine();
                     builder.AppendLine(App.ECHOTIMER_SHARE_LINKS);
@@ -504,7 +502,6 @@ namespace Chronometer
             {
                 this.Status = STATUS.Countdown;
 
-                var text = this.Text;
                 this.Text = "  ";
 
                 // The extra 100 ms keeps the first rounded value at the full count, for example 10

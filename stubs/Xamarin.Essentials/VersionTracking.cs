@@ -16,8 +16,6 @@ namespace Xamarin.Essentials
 
         public static bool IsFirstLaunchForCurrentVersion { get; private set; }
 
-        public static string PreviousVersion { get; private set; }
-
         public static string PreviousBuild { get; private set; }
 
         /// <summary>
@@ -59,7 +57,6 @@ namespace Xamarin.Essentials
                 File.WriteAllLines(file, launched.Select(l => string.Join(" ", l)));
             }
 
-            PreviousVersion = current > 0 ? launched[current - 1][0] : null;
             PreviousBuild = current > 0 ? launched[current - 1][1] : null;
         }
     }
