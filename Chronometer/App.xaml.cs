@@ -86,19 +86,19 @@ namespace Chronometer
             StopwatchViewModel stopwatchViewModel = ServiceLocator.Instance.Resolve<StopwatchViewModel>();
             if (stopwatchViewModel?.Status == STATUS.Started)
             {
-                return (String)ACTION.Stopwatch;
+                return ACTION.Stopwatch;
             }
 
             TimerViewModel timerViewModel = ServiceLocator.Instance.Resolve<TimerViewModel>();
             if (timerViewModel?.Status == STATUS.Started)
             {
-                return (String)ACTION.Timer;
+                return ACTION.Timer;
             }
 
             IntervalsViewModel intervalsViewModel = ServiceLocator.Instance.Resolve<IntervalsViewModel>();
             if (intervalsViewModel?.Status == STATUS.Started)
             {
-                return (String)ACTION.Intervals;
+                return ACTION.Intervals;
             }
 
             return string.Empty;
@@ -115,9 +115,9 @@ namespace Chronometer
 
             TabbedPage tabbedPage = new TabbedPage { BarBackgroundColor = Color.Black };
             tabbedPage.Children.Add(clockPage);
-            tabbedPage.Children.Add(new StopwatchPage { Title = (String)ACTION.Stopwatch });
-            tabbedPage.Children.Add(new TimerPage { Title = (String)ACTION.Timer });
-            tabbedPage.Children.Add(new IntervalsPage { Title = (String)ACTION.Intervals });
+            tabbedPage.Children.Add(new StopwatchPage { Title = ACTION.Stopwatch });
+            tabbedPage.Children.Add(new TimerPage { Title = ACTION.Timer });
+            tabbedPage.Children.Add(new IntervalsPage { Title = ACTION.Intervals });
             tabbedPage.Children[0].Icon = "clock_active.png";
             tabbedPage.Children[1].Icon = "stopwatch_active.png";
             tabbedPage.Children[2].Icon = "timer_active.png";

@@ -140,28 +140,28 @@ namespace Chronometer
         public async Task MainAsync()
         {
             var menu = new OptionsPopupPage(null, null, null, new string[] { });
-            menu.AddButtons(true, (String)ACTION.Settings, (String)ACTION.Help, (String)ACTION.About, (String)ACTION.Rate, (String)ACTION.ShareApp);
+            menu.AddButtons(true, ACTION.Settings, ACTION.Help, ACTION.About, ACTION.Rate, ACTION.ShareApp);
 
             var response = await menu.DisplayPopup();
 
-            if (response == (String)ACTION.Settings)
+            if (response == ACTION.Settings)
             {
                 await SettingsAsync();
             }
-            else if (response == (String)ACTION.Help)
+            else if (response == ACTION.Help)
             {
                 await HelpAsync();
             }
-            else if (response == (String)ACTION.About)
+            else if (response == ACTION.About)
             {
                 AboutPage aboutPage = new AboutPage();
                 await aboutPage.DisplayPopup();
             }
-            else if (response == (String)ACTION.Rate)
+            else if (response == ACTION.Rate)
             {
                 await RateAsync();
             }
-            else if (response == (String)ACTION.ShareApp)
+            else if (response == ACTION.ShareApp)
             {
                 await ShareAppAsync();
             }
@@ -319,7 +319,7 @@ namespace Chronometer
                 builder.AppendLine(App.ECHOTIMER_SHAREWORKOUT_TITLE);
                 builder.AppendLine(description);
 
-                if (await Page.DisplayAlert(App.ECHOTIMER_SHAREWORKOUT_QUESTION, builder.ToString(), (String)ACTION.ShareWorkout, "Dismiss"))
+                if (await Page.DisplayAlert(App.ECHOTIMER_SHAREWORKOUT_QUESTION, builder.ToString(), ACTION.ShareWorkout, "Dismiss"))
                 {
                     builder.AppendLine();
                     builder.AppendLine(App.ECHOTIMER_SHARE_LINKS);
@@ -441,7 +441,7 @@ namespace Chronometer
             var resetRoundsOption = "Reset rounds";
             var roundsDownOption = "-1 rounds";
 
-            var popUp = new OptionsPopupPage((String)ACTION.RoundsCounter, null, null, new string[] { });
+            var popUp = new OptionsPopupPage(ACTION.RoundsCounter, null, null, new string[] { });
 
             if (this.RoundsCounterEnabled)
             {

@@ -108,27 +108,27 @@ namespace Chronometer
             ACTION timeCapOption = ACTION.TimeCap;
             ACTION roundsCounterOption = ACTION.RoundsCounter;
 
-            OptionsPopupPage popup = new OptionsPopupPage($"{ACTION.Stopwatch}", null, null);
+            OptionsPopupPage popup = new OptionsPopupPage(ACTION.Stopwatch, null, null);
 
             if (Status == STATUS.Stopped)
             {
-                popup = new OptionsPopupPage($"{ACTION.Stopwatch}", $"{OPTION.Start}", null);
-                popup.AddButtons(true, $"{timeCapOption}");
+                popup = new OptionsPopupPage(ACTION.Stopwatch, OPTION.Start, null);
+                popup.AddButtons(true, timeCapOption);
             }
             else if (Status == STATUS.Started)
             {
-                popup = new OptionsPopupPage($"{ACTION.Stopwatch}", $"{OPTION.Pause}", $"{OPTION.Stop}");
+                popup = new OptionsPopupPage(ACTION.Stopwatch, OPTION.Pause, OPTION.Stop);
             }
             else if (Status == STATUS.Paused)
             {
-                popup = new OptionsPopupPage($"{ACTION.Stopwatch}", $"{OPTION.Resume}", $"{OPTION.Stop}");
+                popup = new OptionsPopupPage(ACTION.Stopwatch, OPTION.Resume, OPTION.Stop);
             }
 
-            popup.AddButtons(true, $"{roundsCounterOption}");
+            popup.AddButtons(true, roundsCounterOption);
 
             var action = await popup.DisplayPopup();
 
-            if (action == $"{OPTION.Start}")
+            if (action == OPTION.Start)
             {
                 await CountdownStartAsync(async () =>
                 {
@@ -144,23 +144,23 @@ namespace Chronometer
                     });
                 });
             }
-            else if (action == $"{OPTION.Pause}")
+            else if (action == OPTION.Pause)
             {
                 await Pause();
             }
-            else if (action == $"{OPTION.Resume}")
+            else if (action == OPTION.Resume)
             {
                 await Resume();
             }
-            else if (action == $"{OPTION.Stop}")
+            else if (action == OPTION.Stop)
             {
                 await Stop();
             }
-            else if (action == $"{timeCapOption}")
+            else if (action == timeCapOption)
             {
                 await TimeCapOptionsAsync();
             }
-            else if (action == $"{roundsCounterOption}")
+            else if (action == roundsCounterOption)
             {
                 await RoundsCounterOptionsAsync();
             }
@@ -186,7 +186,7 @@ namespace Chronometer
 
             await StopAsync();
 
-            string message = $"For time";
+            string message = "For time";
 
             if(timeCap != string.Empty)
             {
@@ -220,10 +220,10 @@ namespace Chronometer
 
         private async System.Threading.Tasks.Task TimeCapOptionsAsync()
         {
-            string capOption = $"Set time cap";
-            string removeCapOption = $"Remove time cap";
+            string capOption = "Set time cap";
+            string removeCapOption = "Remove time cap";
 
-            OptionsPopupPage popup = new OptionsPopupPage($"{ACTION.TimeCap}", null, null);
+            OptionsPopupPage popup = new OptionsPopupPage(ACTION.TimeCap, null, null);
 
             if (TimeCap > 0)
             {
@@ -233,7 +233,7 @@ namespace Chronometer
 
                 capOption = $"Modify CAP: {tempTimeToText}";
 
-                popup.AddButtons(true, $"{capOption}", $"{removeCapOption}");
+                popup.AddButtons(true, capOption, removeCapOption);
             }
             else
             {
@@ -244,11 +244,11 @@ namespace Chronometer
 
             var result = await popup.DisplayPopup();
 
-            if (result == $"{capOption}")
+            if (result == capOption)
             {
                 await AskForTimeCapAsync();
             }
-            else if(result == $"{removeCapOption}")
+            else if(result == removeCapOption)
             {
                 TimeCap = 0;
                 Time = 0;

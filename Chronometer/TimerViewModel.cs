@@ -102,7 +102,7 @@ namespace Chronometer
             string plus1secOption = "+1 sec";
             ACTION roundsCounterOption = ACTION.RoundsCounter;
 
-            OptionsPopupPage popup = new OptionsPopupPage($"{ACTION.Timer}", null, null);
+            OptionsPopupPage popup = new OptionsPopupPage(ACTION.Timer, null, null);
 
             // Last started duration, read from saved settings; zero means there is nothing to
             // offer as "Start last".
@@ -122,35 +122,35 @@ namespace Chronometer
                 if(cachedticks > 0)
                 {
                     popup = new OptionsPopupPage($"Timer ({tempTimeToText})", startLastOption, null);
-                    popup.AddButtons(true, $"{setOption}");
-                    popup.AddButtons(false, $"{plus10minOption}", $"{plus1minOption}", $"{plus10secOption}", $"{plus1secOption}");
+                    popup.AddButtons(true, setOption);
+                    popup.AddButtons(false, plus10minOption, plus1minOption, plus10secOption, plus1secOption);
                 }
                 else
                 {
-                    popup = new OptionsPopupPage($"Timer ({tempTimeToText})", $"{setOption}", null, $"{plus10minOption}", $"{plus1minOption}", $"{plus10secOption}", $"{plus1secOption}");
+                    popup = new OptionsPopupPage($"Timer ({tempTimeToText})", setOption, null, plus10minOption, plus1minOption, plus10secOption, plus1secOption);
                 }
             }
             else if (Status == STATUS.Started)
             {
-                popup = new OptionsPopupPage($"{ACTION.Timer}", $"{OPTION.Pause}", $"{OPTION.Stop}");
+                popup = new OptionsPopupPage(ACTION.Timer, OPTION.Pause, OPTION.Stop);
             }
             else if (Status == STATUS.Paused)
             {
-                popup = new OptionsPopupPage($"{ACTION.Timer}", $"{OPTION.Resume}", $"{OPTION.Stop}");
+                popup = new OptionsPopupPage(ACTION.Timer, OPTION.Resume, OPTION.Stop);
             }
 
-            popup.AddButtons(true, $"{roundsCounterOption}");
+            popup.AddButtons(true, roundsCounterOption);
 
             var action = await popup.DisplayPopup();
 
-            if (action == $"{setOption}" )
+            if (action == setOption)
             {
                 // "Set" with no time added does nothing; the popup simply closes.
                 if(time > 0)
                 {
-                    OptionsPopupPage popup2 = new OptionsPopupPage($"Timer ({tempTimeToText})", $"{OPTION.Start}", null);
+                    OptionsPopupPage popup2 = new OptionsPopupPage($"Timer ({tempTimeToText})", OPTION.Start, null);
                     var action2 = await popup2.DisplayPopup();
-                    if (action2 == $"{OPTION.Start}")
+                    if (action2 == OPTION.Start)
                     {
                         // Saves the duration before starting, so "Start last" and the share
                         // message both use it.
@@ -172,9 +172,9 @@ namespace Chronometer
             }
             else if (action == startLastOption)
             {
-                OptionsPopupPage popup2 = new OptionsPopupPage(startLastOption, $"{OPTION.Start}", null);
+                OptionsPopupPage popup2 = new OptionsPopupPage(startLastOption, OPTION.Start, null);
                 var action2 = await popup2.DisplayPopup();
-                if (action2 == $"{OPTION.Start}")
+                if (action2 == OPTION.Start)
                 {
                     await CountdownStartAsync(async () =>
                     {
@@ -192,7 +192,7 @@ namespace Chronometer
                     });
                 }
             }
-            else if (action == $"{plus10minOption}")
+            else if (action == plus10minOption)
             {
                 // new DateTime() is tick zero, so this adds exactly ten minutes of ticks; the menu
                 // then reopens to show the new total.
@@ -202,7 +202,7 @@ namespace Chronometer
 
                 await TouchAsync();
             }
-            else if (action == $"{plus1minOption}")
+            else if (action == plus1minOption)
             {
                 time = time + new DateTime().AddMinutes(1).Ticks;
 
@@ -210,7 +210,7 @@ namespace Chronometer
 
                 await TouchAsync();
             }
-            else if (action == $"{plus10secOption}")
+            else if (action == plus10secOption)
             {
                 time = time + new DateTime().AddSeconds(10).Ticks;
 
@@ -218,7 +218,7 @@ namespace Chronometer
 
                 await TouchAsync();
             }
-            else if (action == $"{plus1secOption}")
+            else if (action == plus1secOption)
             {
                 time = time + new DateTime().AddSeconds(1).Ticks;
 
@@ -226,19 +226,19 @@ namespace Chronometer
 
                 await TouchAsync();
             }
-            else if (action == $"{OPTION.Pause}")
+            else if (action == OPTION.Pause)
             {
                 await Pause();
             }
-            else if (action == $"{OPTION.Resume}")
+            else if (action == OPTION.Resume)
             {
                 await Resume();
             }
-            else if (action == $"{OPTION.Stop}")
+            else if (action == OPTION.Stop)
             {
                 await Stop();
             }
-            else if (action == $"{roundsCounterOption}")
+            else if (action == roundsCounterOption)
             {
                 await RoundsCounterOptionsAsync();
             }
